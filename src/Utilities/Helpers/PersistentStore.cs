@@ -19,6 +19,18 @@ public sealed class PersistentStore : DebugExProperty, IPersistentStore
     private readonly Guid _namespace;
     private const string PersistentStoreError = "Persistent Store Failure";
 
+    public PersistentStore(Client.Framework.Interfaces.IAgent agent, IDtpLog log, Guid @namespace)
+        : base(log)
+    {
+        _agent = agent;
+        _log = log;
+        _namespace = @namespace;
+        _keysAccess = new object();
+        // The same name for every instance, so a new store over the same namespace finds the list.
+        _keysGuid = "5d0f6a7e-3c1b-4e29-9a8d-2f4b7c6e1a30";
+        _keys = (HashSet<string>?)_agent.SecureDataLoad(typeof(HashSet<string>), ExpandKey(_keysGuid)) ?? [];
+    }
+
     /// <summary>
     /// Keys are stored hashed, and plain keys left from older data are still accepted and moved to
     /// hashed form on first read.

@@ -1,0 +1,15 @@
+using System;
+using System.Collections.Generic;
+
+namespace Torritix.TechHub.Sdk.Common.Utilities.Extensions;
+
+public static class IEnumerableExtensions
+{
+    public static void ForEach<T>(this IEnumerable<T> source, Action<T> action)
+    {
+        foreach (var item in source)
+        {
+            action(item);
+        }
+    }
+}

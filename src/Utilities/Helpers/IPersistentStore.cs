@@ -1,0 +1,16 @@
+namespace Torritix.TechHub.Sdk.Common.Utilities.Helpers;
+
+public interface IPersistentStore
+{
+    T? GetValue<T>(string key);
+
+    bool ContainsKey(string key);
+
+    bool SetValue<T>(string key, T value);
+
+    (bool ValueExists, T? Value) TryGetValue<T>(string key);
+
+    void Remove(string key);
+
+    void Clear();
+}
