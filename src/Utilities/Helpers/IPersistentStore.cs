@@ -1,5 +1,8 @@
 namespace Torritix.TechHub.Sdk.Common.Utilities.Helpers;
 
+/// <summary>
+/// Values kept under keys in the agent's secure storage.
+/// </summary>
 public interface IPersistentStore
 {
     T? GetValue<T>(string key);
