@@ -38,7 +38,13 @@ namespace Torritix.TechHub.Sdk.Common.Utilities.Helpers
                 dependencies.Select(
                     (d, i) => new InitializationNotificationCondition(
                         $"Depends on type {d} being available ({i + 1} of {n})",
-                        () => _plugins.TryGetValue(d, out IAgentPlugin? value) && value != null)));
+                        () =>
+                        {
+                            lock (_plugins)
+                            {
+                                return _plugins.TryGetValue(d, out IAgentPlugin? value) && value != null;
+                            }
+                        })));
 
             _notificationSupport.InitializationStateNotification += (_, e) => onInitialized.Invoke(e);
         }
@@ -46,7 +52,10 @@ namespace Torritix.TechHub.Sdk.Common.Utilities.Helpers
         public T? GetPlugin<T>() where T : class
         {
             // Returns null until the dependency has reported Initialized.
-            return _plugins.TryGetValue(typeof(T), out IAgentPlugin? a) ? (T)a : default;
+            lock (_plugins)
+            {
+                return _plugins.TryGetValue(typeof(T), out IAgentPlugin? a) ? (T)a : default;
+            }
         }
 
         private void OnPluginsStarted(
