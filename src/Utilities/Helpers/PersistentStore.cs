@@ -40,7 +40,7 @@ public sealed class PersistentStore : DebugExProperty, IPersistentStore
         var keyHash = GenerateHash(key);
 
         // Check if key exists
-        if (!_keys.Contains(key) && !_keys.Contains(keyHash))
+        if (!ContainsKey(key))
         {
             throw new ArgumentException($"Key {key} not found");
         }
@@ -107,7 +107,7 @@ public sealed class PersistentStore : DebugExProperty, IPersistentStore
         var keyHash = GenerateHash(key);
 
         // Check if key exists
-        if (!_keys.Contains(key) && !_keys.Contains(keyHash))
+        if (!ContainsKey(key))
         {
             return (false, default);
         }
@@ -135,7 +135,7 @@ public sealed class PersistentStore : DebugExProperty, IPersistentStore
         var keyHash = GenerateHash(key);
 
         // Check if key exists
-        if (!_keys.Contains(key) && !_keys.Contains(keyHash))
+        if (!ContainsKey(key))
         {
             throw new ArgumentException($"Key {key} not found.");
         }
@@ -283,7 +283,7 @@ public sealed class PersistentStore : DebugExProperty, IPersistentStore
     /// </summary>
     private void ProtectExistingKey<T>(string key)
     {
-        if (_keys.Contains(key))
+        if (ContainsKey(key))
         {
             lock (_keysAccess)
             {
@@ -305,7 +305,7 @@ public sealed class PersistentStore : DebugExProperty, IPersistentStore
     {
         try
         {
-            if (_keys.Contains(key))
+            if (ContainsKey(key))
             {
                 lock (_keysAccess)
                 {
