@@ -211,7 +211,7 @@ public sealed class PersistentStore : DebugExProperty, IPersistentStore
 
     /// <summary>
     /// Persists the new list before updating memory, so on failure the in-memory set still matches
-    /// storage; errors are only logged.
+    /// storage; errors are logged and rethrown.
     /// </summary>
     private void AddAndSaveKey(string key)
     {
@@ -228,6 +228,7 @@ public sealed class PersistentStore : DebugExProperty, IPersistentStore
         {
             _log.Error(PersistentStoreError)
                 .Debug($"Failed to store key {key}: {ex.Message}");
+            throw;
         }
     }
 
@@ -248,6 +249,7 @@ public sealed class PersistentStore : DebugExProperty, IPersistentStore
         {
             _log.Error(PersistentStoreError)
                 .Debug($"Failed to remove key {key}: {ex.Message}");
+            throw;
         }
     }
 
@@ -273,6 +275,7 @@ public sealed class PersistentStore : DebugExProperty, IPersistentStore
         {
             _log.Error(PersistentStoreError)
                 .Debug($"Failed to remove non-hashed key {key}: {ex.Message}");
+            throw;
         }
     }
 
