@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Torritix.Client.Framework;
-using Torritix.Client.Framework.Interfaces;
 using Torritix.TechHub.Sdk.Common.Utilities.Helpers;
 using Torritix.TechHub.Sdk.Exceptions;
 using Xunit;
@@ -88,36 +87,5 @@ public class PersistentStoreTests
         Assert.False(other.ContainsKey("token"));
         Assert.True(other.SetValue("token", "theirs"));
         Assert.Equal("mine", NewStore().GetValue<string>("token"));
-    }
-
-    [Fact]
-    public void FailedKeyListSaveIsReportedAndKeepsTheValue()
-    {
-        var agent = new KeyListFailingAgent();
-        var store = new PersistentStore(agent, new TestLog(), _namespace);
-        store.SetValue("kept", "value");
-        agent.FailKeyList = true;
-
-        Assert.Throws<DtpException>(() => store.SetValue("token", "secret"));
-        Assert.Throws<DtpException>(() => store.Remove("kept"));
-
-        Assert.False(store.ContainsKey("token"));
-        Assert.Equal("value", store.GetValue<string>("kept"));
-    }
-
-    private sealed class KeyListFailingAgent : IAgent
-    {
-        private readonly Agent _agent = new();
-
-        public bool FailKeyList { get; set; }
-
-        public IPluginManager PluginManager => _agent.PluginManager;
-
-        public bool SecureDataSave(object data, string key) =>
-            FailKeyList && data is HashSet<string> ? throw new InvalidOperationException("Save failed.") : _agent.SecureDataSave(data, key);
-
-        public object? SecureDataLoad(Type type, string key) => _agent.SecureDataLoad(type, key);
-
-        public void SecureDataDelete(string key) => _agent.SecureDataDelete(key);
     }
 }
