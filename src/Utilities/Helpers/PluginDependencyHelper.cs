@@ -30,14 +30,14 @@ namespace Torritix.TechHub.Sdk.Common.Utilities.Helpers
             // The handler holds the dependencies sequence and enumerates it on every start event,
             // so a lazy sequence is re-evaluated each time.
             _agent.PluginManager.PluginsStarted += (_, e) => OnPluginsStarted(e, dependencies);
-            var n = dependencies.Count();
+            var dependencyCount = dependencies.Count();
             // One condition per dependency; all must hold before initialization is signalled.
             _notificationSupport = new InitializationNotificationSupport(
                 this,
                 log,
                 dependencies.Select(
                     (d, i) => new InitializationNotificationCondition(
-                        $"Depends on type {d} being available ({i + 1} of {n})",
+                        $"Depends on type {d} being available ({i + 1} of {dependencyCount})",
                         () =>
                         {
                             lock (_plugins)
@@ -54,7 +54,7 @@ namespace Torritix.TechHub.Sdk.Common.Utilities.Helpers
             // Returns null until the dependency has reported Initialized.
             lock (_plugins)
             {
-                return _plugins.TryGetValue(typeof(T), out IAgentPlugin? a) ? (T)a : default;
+                return _plugins.TryGetValue(typeof(T), out IAgentPlugin? plugin) ? (T)plugin : default;
             }
         }
 
@@ -89,7 +89,7 @@ namespace Torritix.TechHub.Sdk.Common.Utilities.Helpers
                     continue;
                 }
 
-                if (newPlugin is not IInitializationNotificationSupport i)
+                if (newPlugin is not IInitializationNotificationSupport initializationSupport)
                 {
                     _log.Warning($"OnPluginsStarted -  Dependency {dependency.FullName} does not support initialization notifications.");
                     continue;
@@ -106,8 +106,8 @@ namespace Torritix.TechHub.Sdk.Common.Utilities.Helpers
 
                     // The subscription is never removed, so it lives as long as the dependent
                     // plugin.
-                    i.InitializationStateNotification += (_, args) => PluginInitialized(dependency, newPlugin, args.CurrentState);
-                    var initializationState = await i.GetCurrentInitializationStateAsync().ConfigureAwait(false);
+                    initializationSupport.InitializationStateNotification += (_, args) => PluginInitialized(dependency, newPlugin, args.CurrentState);
+                    var initializationState = await initializationSupport.GetCurrentInitializationStateAsync().ConfigureAwait(false);
                     if (initializationState == InitializationState.Initialized)
                     {
                         PluginInitialized(dependency, newPlugin, InitializationState.Initialized);
@@ -116,11 +116,11 @@ namespace Torritix.TechHub.Sdk.Common.Utilities.Helpers
             }
         }
 
-        private void PluginInitialized(Type pluginType, IAgentPlugin newPlugin, InitializationState s)
+        private void PluginInitialized(Type pluginType, IAgentPlugin newPlugin, InitializationState state)
         {
-            if (s != InitializationState.Initialized)
+            if (state != InitializationState.Initialized)
             {
-                _log.Debug($"{nameof(PluginInitialized)} - {pluginType.FullName} is not {nameof(InitializationState.Initialized)} but rather {s}");
+                _log.Debug($"{nameof(PluginInitialized)} - {pluginType.FullName} is not {nameof(InitializationState.Initialized)} but rather {state}");
                 return;
             }
 
@@ -141,8 +141,7 @@ namespace Torritix.TechHub.Sdk.Common.Utilities.Helpers
                 }
                 catch (ArgumentException e)
                 {
-                    var message = $"{nameof(PluginInitialized)} - Tried to add a plugin dependency twice ({pluginType.FullName}): {e}";
-                    _log.Error(message);
+                    _log.Error($"{nameof(PluginInitialized)} - Tried to add a plugin dependency twice ({pluginType.FullName}): {e}");
                 }
                 catch (Exception e)
                 {
