@@ -24,14 +24,14 @@ public static class IDataReaderExtensions
         var value = reader.GetFieldValue<object>(fieldName);
 
         // A 32-bit value widens to long without loss.
-        if (value is int whole)
+        if (value is int intValue)
         {
-            return whole;
+            return intValue;
         }
 
-        if (value is long bigInteger)
+        if (value is long longValue)
         {
-            return bigInteger;
+            return longValue;
         }
 
         // Null, DBNull and any non-integer type end here, with only the field name as the message.
