@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using Torritix.TechHub.Sdk.Common.Utilities.Extensions;
 using Torritix.TechHub.Sdk.Common.Utilities.Logging;
 using Torritix.TechHub.Sdk.Exceptions;
@@ -179,7 +178,7 @@ public sealed class PersistentStore : DebugExProperty, IPersistentStore
         lock (_keysAccess)
         {
             // Iterates a copy so the set is not changed while being enumerated.
-            new HashSet<string>(_keys).AsEnumerable().ForEach(k =>
+            new HashSet<string>(_keys).ForEach(k =>
             {
                 try
                 {
