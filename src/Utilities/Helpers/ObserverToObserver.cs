@@ -49,9 +49,9 @@ internal class ObserverToObserver<T>(IDtpLog log) : DebugExProperty(log)
         {
             return GetMapped(original);
         }
-        var value = new ObserverWrapper<T>(original);
-        _observersMap.Add(value, original);
-        return value;
+        var proxy = new ObserverWrapper<T>(original);
+        _observersMap.Add(proxy, original);
+        return proxy;
     }
 
     /// <summary>
