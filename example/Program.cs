@@ -1,4 +1,4 @@
-// Uses each job of the SDK once, as a plugin would; the stand-in agent from stubs/ does the host's part.
+// Uses each feature of the SDK once, as a plugin would; the stand-in agent from stubs/ does the host's part.
 using System;
 using System.Data;
 using System.Threading;
